@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
-using UnityEngine.SocialPlatforms;
 using DG.Tweening;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using UnityEngine.EventSystems;
-using UnityEngine.SocialPlatforms.Impl;
 using TMPro;
 
 public class CanvasController : MonoBehaviour

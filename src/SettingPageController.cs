@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SettingPageController : MonoBehaviour
+{
+    private CanvasController canvasInstance;
+
+    public void SetCanvasInstance(CanvasController canvas)
+    {
+        canvasInstance = canvas;
+    }
+}
