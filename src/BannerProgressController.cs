@@ -204,7 +204,7 @@ public class BannerProgressController : MonoBehaviour
 		
 		// A float step cast back to int. From 100 to 60 the step is 2, so the label shows 100, 98,
 		// and so on down to 60.
-		float decrement = (float)distanceToAnimate / (float)interval;
+		float decrement = Mathf.Max((float)distanceToAnimate / (float)interval, 1f);
 
 		while (i >= toScore)
 		{
@@ -256,7 +256,7 @@ public class BannerProgressController : MonoBehaviour
 		canvasInstance.PlayCountingScoreSFX();
 		int i = fromScore;
 		
-		float decrement = (float)distanceToAnimate / (float)interval;
+		float decrement = Mathf.Max((float)distanceToAnimate / (float)interval, 1f);
 		
 		while (i >= toScore)
 		{

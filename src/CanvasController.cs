@@ -924,6 +924,7 @@ public class CanvasController : MonoBehaviour
     {
         // set coinFrenzyCalledDuringPlay is used to show/hide banner
         bannerManager.SetCoinFrenzyStarted();
+        bannerManager.AddCoinFrenzy();
         // increment player's coin by 1
         gameManagerInstance.IncrementCoinWithoutUpdatingLabelBy(1);
 
