@@ -199,7 +199,11 @@ namespace UnityEngine
 
         public static void Reset(string prefsFile)
         {
-            foreach (GameObject o in World.objects) o.destroyed = true;
+            foreach (GameObject o in World.objects)
+            {
+                o.destroyed = true;
+                o.components.ForEach(c => c.destroyed = true);
+            }
             World.objects.Clear();
             World.coroutines.Clear();
             World.pendingDestroy.Clear();
