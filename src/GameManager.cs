@@ -285,14 +285,23 @@ public class GameManager : MonoBehaviour
 
     public void WatchAdsToContinue()
     {
+        ShowRewardedVideo(() =>
+        {
+            canvas.HideContinue();
+            ResumeAfterMiss();
+        });
+    }
+
+    // The reward is given only when the video was watched to the end.
+    void ShowRewardedVideo(System.Action onFinished)
+    {
         Advertisement.Show("rewardedVideo", new ShowOptions
         {
             resultCallback = result =>
             {
                 if (result == ShowResult.Finished)
                 {
-                    canvas.HideContinue();
-                    ResumeAfterMiss();
+                    onFinished();
                 }
             }
         });
@@ -325,27 +334,26 @@ public class GameManager : MonoBehaviour
     void SaveProgress()
     {
         PlayerPrefs.SetInt("BestScore", Mathf.Max(score, bestScore));
-
-        int carProgress = currentCar.carScoreProgress + score;
-        CarClass.CarLevel carLevel = currentCar.carLevel;
-        if (carLevel != CarClass.CarLevel.carGold && carProgress >= currentCar.nextCarLevelRequirement)
+        if (SaveLevelProgress(CarKey("CarLevel"), CarKey("CarProgress"), (int)currentCar.carLevel, (int)CarClass.CarLevel.carGold, currentCar.carScoreProgress, currentCar.nextCarLevelRequirement))
         {
-            carLevel++;
-            carProgress = 0;
-            PlayerPrefs.SetInt(CarKey("CarSelectedLevel"), (int)carLevel);
+            PlayerPrefs.SetInt(CarKey("CarSelectedLevel"), (int)currentCar.carLevel + 1);
         }
-        PlayerPrefs.SetInt(CarKey("CarLevel"), (int)carLevel);
-        PlayerPrefs.SetInt(CarKey("CarProgress"), carProgress);
+        SaveLevelProgress(CharacterKey("CrownLevel"), CharacterKey("CrownProgress"), (int)currentCharacter.crownLevel, (int)CharacterClass.CrownLevel.crownGold, currentCharacter.charScoreProgress, currentCharacter.nextCrownRequirement);
+    }
 
-        int crownProgress = currentCharacter.charScoreProgress + score;
-        CharacterClass.CrownLevel crownLevel = currentCharacter.crownLevel;
-        if (crownLevel != CharacterClass.CrownLevel.crownGold && crownProgress >= currentCharacter.nextCrownRequirement)
+    // At the requirement the next level is reached and the progress starts again; the top level stays.
+    bool SaveLevelProgress(string levelKey, string progressKey, int level, int topLevel, int progress, int requirement)
+    {
+        progress += score;
+        bool reached = level != topLevel && progress >= requirement;
+        if (reached)
         {
-            crownLevel++;
-            crownProgress = 0;
+            level++;
+            progress = 0;
         }
-        PlayerPrefs.SetInt(CharacterKey("CrownLevel"), (int)crownLevel);
-        PlayerPrefs.SetInt(CharacterKey("CrownProgress"), crownProgress);
+        PlayerPrefs.SetInt(levelKey, level);
+        PlayerPrefs.SetInt(progressKey, progress);
+        return reached;
     }
 
     // This run beat the best score that held when it began.
@@ -383,17 +391,11 @@ public class GameManager : MonoBehaviour
     // The earn-coins banner's button.
     public void WatchVideoForCoins()
     {
-        Advertisement.Show("rewardedVideo", new ShowOptions
+        ShowRewardedVideo(() =>
         {
-            resultCallback = result =>
-            {
-                if (result == ShowResult.Finished)
-                {
-                    canvas.HideBannerVideoForCoins();
-                    canvas.GiveCoins(30);
-                    canvas.ShowBannerEarnedCoins();
-                }
-            }
+            canvas.HideBannerVideoForCoins();
+            canvas.GiveCoins(30);
+            canvas.ShowBannerEarnedCoins();
         });
     }
     #endregion

@@ -29,7 +29,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => Alive(o);
         public override bool Equals(object other) => other is Object o ? this == o : other is null && !Alive(this);
         public override int GetHashCode() => base.GetHashCode();
         internal Object Copy() => (Object)MemberwiseClone();
@@ -106,7 +105,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
@@ -182,8 +180,6 @@ namespace UnityEngine
         }
 
         public Transform Find(string childName) => children.FirstOrDefault(c => c.gameObject.name == childName);
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
     }
 
     public class RectTransform : Transform
