@@ -57,7 +57,8 @@ public static class Session
                 if (a != null && b != null) UnityHost.Contact(a, b, words[0] == "collide");
                 break;
             case "orient":
-                Input.deviceOrientation = Enum.Parse<DeviceOrientation>(words[1]);
+                if (Enum.TryParse(words[1], out DeviceOrientation orientation)) Input.deviceOrientation = orientation;
+                else Console.WriteLine("unknown orientation: " + words[1]);
                 break;
             case "show":
                 foreach (GameObject o in UnityHost.Objects.Where(Visible))
