@@ -66,11 +66,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value.ToString());
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            File.Delete(file);
-        }
     }
 
     public class Camera : Behaviour

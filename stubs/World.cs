@@ -39,7 +39,7 @@ namespace UnityEngine
             if (method.GetParameters().Length == 1)
             {
                 Type type = method.GetParameters()[0].ParameterType;
-                args = new[] { argument is string s && type != typeof(string) ? (type.IsEnum ? Enum.Parse(type, s) : Convert.ChangeType(s, type, System.Globalization.CultureInfo.InvariantCulture)) : argument };
+                args = new[] { argument is string s && type != typeof(string) ? Convert.ChangeType(s, type, System.Globalization.CultureInfo.InvariantCulture) : argument };
             }
             try { method.Invoke(target, args); }
             catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
