@@ -132,7 +132,8 @@ public class GameManager : MonoBehaviour
         Vector3 hit = rayStart + forward * ((bar.transform.position.y - rayStart.y) / forward.y);
 
         Vector3 dropPosition = bar.transform.position + Vector3.up * DROPHEIGHT;
-        if (GetBarRotation(level) == 0 || GetBarRotation(level) == 180)
+        float barRotation = GetBarRotation(level);
+        if (barRotation == 0 || barRotation == 180)
         {
             dropPosition.x = hit.x;
         }
