@@ -326,13 +326,13 @@ public class BannerController : MonoBehaviour
     
     IEnumerator ManageBanners()
     {
-        // Progress bars start animating before the early exit below. When a bar will reach its
+        // Progress bars start animating before the early exit below. When an animated bar will reach its
         // target, the unlock flow in BannerProgressController takes over and no reward banners are
         // shown.
         bool willLoadAnyProgressBanners = AnimateProgressBanners();
 
-        if (car.carScoreProgress + score >= car.nextCarLevelRequirement
-            || character.charScoreProgress + score >= character.nextCrownRequirement)
+        if (car.carLevel != CarClass.CarLevel.carGold && car.carScoreProgress + score >= car.nextCarLevelRequirement
+            || character.crownLevel != CharacterClass.CrownLevel.crownGold && character.charScoreProgress + score >= character.nextCrownRequirement)
         {
             Debug.Log("next crown requirement is " + character.nextCrownRequirement);
             yield break;

@@ -213,7 +213,7 @@ public class BannerProgressController : MonoBehaviour
 			yield return new WaitForSeconds(delayInterval);
             // Reaching zero ends the count early, switches the label to the reached text and
             // starts blinking. The label is then left at 1.2x scale, since toScore is 0.
-            if (i <= 0)
+            if (i <= 0 && toScore == 0)
             {
                 crownProgressLabel.text = "CROWN REACHED";
 			    StartCoroutine("BlinkingProgressLabel", crownProgressLabel);
@@ -264,7 +264,7 @@ public class BannerProgressController : MonoBehaviour
 			// Same step logic as UpdateCharacterLabel. labelToUpdate is "SILVER" or "GOLD".
 			i = (int) (i - decrement);
 			yield return new WaitForSeconds(delayInterval);
-            if (i <= 0)
+            if (i <= 0 && toScore == 0)
             {
                 carProgressLabel.text = labelToUpdate + " EDITION UNLOCKED";
                 StartCoroutine("BlinkingProgressLabel", carProgressLabel);

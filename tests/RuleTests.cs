@@ -117,4 +117,26 @@ public class RuleTests
         Assert.DoesNotContain("interstitial", Play(again, again));
         Assert.Contains("interstitial", Play(again));
     }
+
+    [Fact]
+    public void A_progress_label_one_point_short_keeps_its_count_and_the_run_ends_on_the_menu()
+    {
+        Launch("TutorialDone=1", "CarProgress0=5", "CrownProgress0=1", "BestScore=50", NoFrenzy);
+        Play(Run(3));
+        Assert.Equal(9, Pref("CarProgress0"));
+        Assert.Equal("1 UNTIL SILVER EDITION", Shown("carProgressLabel"));
+        Assert.Equal("1 UNTIL CROWN", Shown("crownProgressLabel"));
+        Assert.Equal("GAME OVER MENU", Shown("GameOverUI"));
+    }
+
+    [Fact]
+    public void With_the_gold_edition_and_the_gold_crown_a_run_still_shows_its_banners_and_the_menu()
+    {
+        Launch("TutorialDone=1", "CarLevel0=2", "CarSelectedLevel0=2", "CrownLevel0=3", "CarProgress0=12", "CrownProgress0=7", "BestScore=50");
+        Play(Run(1));
+        Assert.Null(Shown("carProgressLabel"));
+        Assert.NotNull(Shown("bannerCoinFrenzyText"));
+        Assert.Equal("199 COINS TO GO", Shown("bannerCoinsToGoText"));
+        Assert.Equal("GAME OVER MENU", Shown("GameOverUI"));
+    }
 }
