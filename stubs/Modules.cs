@@ -46,25 +46,16 @@ namespace UnityEngine
                 : new Dictionary<string, string>();
         }
 
-        static Dictionary<string, string> Values
-        {
-            get
-            {
-                if (values == null) Open(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") ?? "playerprefs.txt");
-                return values;
-            }
-        }
-
         static void Set(string key, string value)
         {
-            Values[key] = value;
+            values[key] = value;
             File.WriteAllLines(file, values.Select(p => p.Key + "\t" + p.Value));
         }
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
     }
 
