@@ -115,7 +115,7 @@ public class BannerProgressController : MonoBehaviour
         SetupCarProgressUI(car, fromScore);
 
         float delay = 1f;
-        int distanceToAnimate = fromScore - toScore;
+        int distanceToAnimate = toScore - fromScore;
         float maxBarWidth = carProgressLayer.GetComponent<RectTransform>().rect.width;
 
         carProgress = (float)toScore / (float)car.nextCarLevelRequirement;
@@ -146,7 +146,7 @@ public class BannerProgressController : MonoBehaviour
         SetupCharacterProgressUI(character, fromScore);
 
         float delay = 1f;
-        int distanceToAnimate = fromScore - toScore;
+        int distanceToAnimate = toScore - fromScore;
         float maxBarWidth = crownProgressLayer.GetComponent<RectTransform>().rect.width;
 
         crownProgress = (float) toScore / (float) character.nextCrownRequirement;

@@ -273,12 +273,18 @@ public class BridgeController : MonoBehaviour
                 transform.DOLocalMoveX(0f, 0.1f).OnComplete(() =>
                 {
                     SetOffsetWithBar();
-                    IssueCoin(transform.position, BridgeIndex);
+                    if(!tutorialModeOn)
+                    {
+                        IssueCoin(transform.position, BridgeIndex);
+                    }
                 });
                 flag = true;
                 GetComponent<BridgeController>().SetPerfectOn();
-                CreateStarParticle();
-                gameInstance.PlayPerfectSFX();
+                if(!tutorialModeOn)
+                {
+                    CreateStarParticle();
+                    gameInstance.PlayPerfectSFX();
+                }
             }
             return flag;
         }

@@ -53,8 +53,12 @@ public class CamOrientationFOV : MonoBehaviour
 
     void Start ()
     {
-        // initial orientation
+        // initial orientation; lying flat or unknown counts as portrait, the size the camera is made for
         currentOrientation = Input.deviceOrientation;
+        if (currentOrientation == DeviceOrientation.FaceUp || currentOrientation == DeviceOrientation.FaceDown || currentOrientation == DeviceOrientation.Unknown)
+        {
+            currentOrientation = DeviceOrientation.Portrait;
+        }
     }
 
     /// <summary>
@@ -102,7 +106,7 @@ public class CamOrientationFOV : MonoBehaviour
             }
             else if (animateToPortrait)
             {
-                target.orthographicSize = Mathf.Lerp(originalSize, toPortraitSize, progress);
+                target.orthographicSize = Mathf.Lerp(toLandscapeSize, toPortraitSize, progress);
             }
             // Do we need to stop the animation now?
             if (progress == 1f)

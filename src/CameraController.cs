@@ -56,7 +56,7 @@ public class CameraController : MonoBehaviour
         //kamera posisinya ke belakang
         else if(CurrentRotation == 180 && TargetRotation == 180)
         {
-            distance = new Vector3(0, 0, 3);
+            distance = new Vector3(0, 0, WallThickness);
         }
         else if(CurrentRotation == 180 && TargetRotation == 90)
         {

@@ -217,11 +217,11 @@ public class CanvasController : MonoBehaviour
     public void GoBackToSelectingCharacter()
     {
 
-        carScrollView.GetComponent<RectTransform>().DOAnchorPosY(-2.1f, 0.5f, false);
+        carScrollView.GetComponent<RectTransform>().DOAnchorPosY(-20f, 0.5f, false);
 
         // TITLEOFFSET (0.35 s) is reused here as the delay before the character list slides back
         // in.
-        characterScrollView.GetComponent<RectTransform>().DOAnchorPosY(-20f, 0.5f, false).SetDelay(TITLEOFFSET).OnComplete(SetCharacterPageActive);
+        characterScrollView.GetComponent<RectTransform>().DOAnchorPosY(-2.1f, 0.5f, false).SetDelay(TITLEOFFSET).OnComplete(SetCharacterPageActive);
         CarPage.SetActive(false);
     }
 
@@ -1010,9 +1010,9 @@ public class CanvasController : MonoBehaviour
     {
         // increment each time by 1
         GameManager.AddScoreWithScore(LevelScore);
-        // DOBlendableScaleBy adds to the current scale, so this grows it by 1.1 on each axis and
+        // DOBlendableScaleBy adds to the current scale, so this grows it by 0.1 on x and y and
         // the yoyo then returns it.
-        ScoreUI.transform.DOBlendableScaleBy(new Vector3(1.1f, 1.1f, 1f), BOTTOMOFFSET).SetLoops(2, LoopType.Yoyo);
+        ScoreUI.transform.DOBlendableScaleBy(new Vector3(0.1f, 0.1f, 0f), BOTTOMOFFSET).SetLoops(2, LoopType.Yoyo);
     }
 
     private void HideGameOverUI()

@@ -129,8 +129,16 @@ public class JobTests
         Camera camera = Find("Main Camera").GetComponent<Camera>();
         Play("orient LandscapeLeft", "wait 0.6");
         Assert.Equal(6f * 750 / 1334, camera.orthographicSize, 3);
-        Play("orient FaceUp", "wait 0.6", "orient Portrait", "wait 0.6");
+        Play("orient FaceUp", "wait 0.6", "orient Portrait", "wait 0.25");
+        Assert.InRange(camera.orthographicSize, 6f * 750 / 1334 + 0.5f, 6f - 0.5f);
+        Play("wait 0.35");
         Assert.Equal(6f, camera.orthographicSize, 3);
+
+        // Started lying flat, the camera is taken as portrait, the size it is made for.
+        Input.deviceOrientation = DeviceOrientation.FaceUp;
+        Scene.Load();
+        Play("orient LandscapeLeft", "wait 0.6");
+        Assert.Equal(6f * 750 / 1334, Find("Main Camera").GetComponent<Camera>().orthographicSize, 3);
     }
 
     [Fact]
@@ -328,6 +336,8 @@ public class JobTests
         Assert.Null(Shown("CharacterPage"));
         Play("click Canvas GoBackToSelectingCharacter", "wait 1");
         Assert.Equal("CHARACTERS PAGE", Shown("CharacterPage"));
+        Assert.Equal(-2.1f, Any("characterScrollView").GetComponent<RectTransform>().anchoredPosition.y, 3);
+        Assert.Equal(-20f, Any("carScrollView").GetComponent<RectTransform>().anchoredPosition.y);
         Assert.Null(Shown("CarPage"));
 
         Play("click Canvas CloseCharacterPage", "wait 0.1");

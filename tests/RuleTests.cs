@@ -19,7 +19,7 @@ public class RuleTests
         {
             (0, 0, new Vector3(0, 0, -w)), (0, 270, new Vector3(h, 0, -h)), (0, 90, new Vector3(-h, 0, -h)),
             (90, 90, new Vector3(-w, 0, 0)), (90, 180, new Vector3(-h, 0, h)), (90, 0, new Vector3(-h, 0, -h)),
-            (180, 90, new Vector3(-h, 0, h)), (180, 270, new Vector3(h, 0, h)),
+            (180, 180, new Vector3(0, 0, w)), (180, 90, new Vector3(-h, 0, h)), (180, 270, new Vector3(h, 0, h)),
             (270, 270, new Vector3(w, 0, 0)), (270, 0, new Vector3(h, 0, -h)), (270, 180, new Vector3(h, 0, h)),
             (0, 180, Vector3.zero),
         };
