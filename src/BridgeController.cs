@@ -228,18 +228,15 @@ public class BridgeController : MonoBehaviour
     /// </summary>
     bool CheckPerfect(GameObject Bar)
     {
-        float num = 0.3508772F;
-        num = 1;
-
         if(barParentInstance.transform.rotation.eulerAngles.y == 0 || barParentInstance.transform.rotation.eulerAngles.y == 180)
         {
             // Parented before the distance test, so this also happens on a miss. The caller then
             // runs SetOffsetWithBar, which detaches it again.
             transform.parent = barInstance.transform;
             float distance = barInstance.transform.position.x - transform.position.x;
-            bool flag = false;
+            bool isPerfect = false;
 
-            if (distance >= -0.14f * num && distance <= 0.14f * num)
+            if (distance >= -0.14f && distance <= 0.14f)
             {
                 // The offset must be taken after the slide completes, otherwise it would record
                 // the uncentred position.
@@ -251,7 +248,7 @@ public class BridgeController : MonoBehaviour
                         IssueCoin(transform.position, BridgeIndex);
                     }
                 });
-                flag = true;
+                isPerfect = true;
                 GetComponent<BridgeController>().SetPerfectOn();
                 if(!tutorialModeOn)
                 {
@@ -259,16 +256,16 @@ public class BridgeController : MonoBehaviour
                     gameInstance.PlayPerfectSFX();
                 }
             }
-            return flag;
+            return isPerfect;
         }
         else if(barParentInstance.transform.rotation.eulerAngles.y == 90 || barParentInstance.transform.rotation.eulerAngles.y == 270)
         {
             Debug.Log("got into barinstance 90 or 270");
             float distance = barInstance.transform.position.z - transform.position.z;
             transform.parent = barInstance.transform;
-            bool flag = false;
+            bool isPerfect = false;
 
-            if (distance >= -0.14f * num && distance <= 0.14f * num)
+            if (distance >= -0.14f && distance <= 0.14f)
             {
                 transform.DOLocalMoveX(0f, 0.1f).OnComplete(() =>
                 {
@@ -278,7 +275,7 @@ public class BridgeController : MonoBehaviour
                         IssueCoin(transform.position, BridgeIndex);
                     }
                 });
-                flag = true;
+                isPerfect = true;
                 GetComponent<BridgeController>().SetPerfectOn();
                 if(!tutorialModeOn)
                 {
@@ -286,7 +283,7 @@ public class BridgeController : MonoBehaviour
                     gameInstance.PlayPerfectSFX();
                 }
             }
-            return flag;
+            return isPerfect;
         }
         return false;
         
@@ -341,7 +338,7 @@ public class BridgeController : MonoBehaviour
         gameInstance.FocusCameraOnMe(transform.position);
 
         hasShownWarningSign = true;
-        warningSign = (GameObject)Instantiate(warningSignPrefab);
+        warningSign = Instantiate(warningSignPrefab);
         warningSign.transform.position = new Vector3(transform.position.x, transform.position.y + 1.15f, transform.position.z);
         warningSign.transform.localScale = new Vector3(1, 0, 1);
         warningSign.transform.DOScaleY(1, 0.2f).SetEase(Ease.InOutBounce);
