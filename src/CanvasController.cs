@@ -798,7 +798,7 @@ public class CanvasController : MonoBehaviour
 
         CoinPayLabel.text = GameManager.CurrentContinuePayCoin.ToString() + "x";
         // if coin < CurrentContinuePayCoins: forbid pay by coin
-        if ((int)GameManager.CurrentContinuePayCoin > gameManagerInstance.GetCoinCollected())
+        if (GameManager.CurrentContinuePayCoin > gameManagerInstance.GetCoinCollected())
         {
             DisablePayByCoinButton();
         }
